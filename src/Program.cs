@@ -38,7 +38,7 @@ namespace ElspotPrices
             {
                 //Network timeout
                 Timeout = TimeSpan.FromMinutes(2),
-                BaseAddress = new Uri("https://www.energidataservice.dk/proxy/api/datastore_search_sql?sql=SELECT \"HourDK\", \"PriceArea\", \"SpotPriceDKK\" FROM \"elspotprices\" ORDER BY \"HourDK\" DESC LIMIT "+ numPfLines * 6),
+                BaseAddress = new Uri((Environment.GetEnvironmentVariable("ELSPOT_API") ?? "https://www.energidataservice.dk") + "/proxy/api/datastore_search_sql?sql=SELECT \"HourDK\", \"PriceArea\", \"SpotPriceDKK\" FROM \"elspotprices\" ORDER BY \"HourDK\" DESC LIMIT "+ numPfLines * 6),
                 DefaultRequestHeaders =
             {
                 { "ContentType", "application/json" }
