@@ -15,9 +15,8 @@ namespace ElspotPrices
             File.WriteAllText("output.csv", string.Empty);
             string data = GetAPI((numPfLines));
             // Groups: 1 = date, 2 = hour, 3 = price. Only DK1 rows match, and the regex depends on
-            // the exact JSON spacing and field order. The price needs at least two digits, so a
-            // one-digit price such as 7 is skipped.
-            var allMatchResults = Regex.Matches(data, "\"HourDK\": \"(\\d{4}-\\d\\d-\\d\\d).(\\d\\d):\\d\\d:\\d\\d\", \"PriceArea\": \"DK1\", \"SpotPriceDKK\": (\\d+\\.?\\d+)");
+            // the exact JSON spacing and field order.
+            var allMatchResults = Regex.Matches(data, "\"HourDK\": \"(\\d{4}-\\d\\d-\\d\\d).(\\d\\d):\\d\\d:\\d\\d\", \"PriceArea\": \"DK1\", \"SpotPriceDKK\": (-?\\d+\\.?\\d*)");
 
             Console.WriteLine("API - Getting SpotPrice...");
             foreach (Match m in allMatchResults)

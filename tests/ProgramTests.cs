@@ -22,7 +22,7 @@ namespace ElspotPrices.Tests
                 ProcessStartInfo program = new ProcessStartInfo("dotnet", "ElspotPrices.dll");
                 program.Environment["ELSPOT_API"] = "http://127.0.0.1:8089";
                 Process.Start(program).WaitForExit();
-                Assert.Equal(new[] { "2026-12-13 22;312.37", "2026-12-13 21;640.02", "2026-12-13 20;812.4" }, File.ReadAllLines("output.csv"));
+                Assert.Equal(new[] { "2026-12-14 00;-12.5", "2026-12-13 23;7", "2026-12-13 22;312.37", "2026-12-13 21;640.02", "2026-12-13 20;812.4" }, File.ReadAllLines("output.csv"));
             }
             finally
             {
