@@ -44,8 +44,9 @@ namespace ElspotPrices
             }
             };
 
-            // Blocks on .Result, and the status code is not checked before the body is read.
+            // Blocks on .Result.
             HttpResponseMessage response = httpClient.GetAsync(httpClient.BaseAddress).Result;
+            response.EnsureSuccessStatusCode();
             Stream stream = response.Content.ReadAsStreamAsync().Result;
             using StreamReader streamReader = new StreamReader(stream);
             return streamReader.ReadToEnd();
